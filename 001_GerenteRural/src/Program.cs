@@ -1,6 +1,6 @@
 namespace GerenteRural
 {
-    using GR.Presentation.Infra.Registry;
+    using Presentation.Infra.Context;
     using System;
     using System.Diagnostics;
     using System.IO;
@@ -17,18 +17,18 @@ namespace GerenteRural
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
 
-                Configuracao.Inicializa();
+                Context.Inicializa();
 
-                if (MessageBox.Show("O " + Configuracao.NomeDoAplicativo + " precisa baixar e instalar um complemento que irá permitir atualizações com maior frequencia e agilidade no futuro!", Configuracao.NomeDoAplicativo, MessageBoxButtons.OKCancel) != DialogResult.OK)
+                if (MessageBox.Show("O " + Context.NomeDoAplicativo + " precisa baixar e instalar um complemento que irá permitir atualizações com maior frequencia e agilidade no futuro!", Context.NomeDoAplicativo, MessageBoxButtons.OKCancel) != DialogResult.OK)
                     return;
 
-                string ep = Configuracao.NomeDoAplicativo == "Gerente Rural" ? "https://updates.example/gerenterural/downloads/cliente/clickonce/GerenteRural.application" : "https://updates.example/gerenteglobal/downloads/cliente/clickonce/GerenteRural.application";
+                string ep = Context.NomeDoAplicativo == "Gerente Rural" ? "https://updates.example/gerenterural/downloads/cliente/clickonce/GerenteRural.application" : "https://updates.example/gerenteglobal/downloads/cliente/clickonce/GerenteRural.application";
 
                 // Starts the ClickOnce install and does not wait for it, so the uninstall below
                 // runs alongside it.
                 Process.Start("rundll32.exe", "dfshim.dll,ShOpenVerbApplication " + ep);
 
-                var x_base = Configuracao.NomeDoInstalador.Replace(".msi", "");
+                var x_base = Context.NomeDoInstalador.Replace(".msi", "");
 
                 // Names sort as ordinal strings, so the "newest" file is the last one
                 // alphabetically, not the latest written; a numeric suffix like 10 sorts before 9.

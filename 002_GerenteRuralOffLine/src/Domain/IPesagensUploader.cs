@@ -1,0 +1,7 @@
+namespace Domain.interfaces
+{
+    public interface IPesagensUploader
+    {
+        void ProcessaPesagens(object state);
+    }
+}
