@@ -36,7 +36,8 @@ namespace GRBase.generico
 
         public SelectableItem SelecionaItem(string titulo, ExtendedSelectableList itens)
         {
-            var lista = new ListBox { Dock = DockStyle.Fill, DataSource = itens };
+            var lista = new ListBox { Dock = DockStyle.Fill };
+            lista.Items.AddRange(itens.ToArray());
             var btOk = new Button { Dock = DockStyle.Bottom, Text = "Ok", DialogResult = DialogResult.OK };
             using (var form = new Form { Text = titulo, AcceptButton = btOk, StartPosition = FormStartPosition.CenterParent })
             {
