@@ -21,6 +21,7 @@ namespace GerenteRural.Tests
         [Fact]
         public void M1_Ok_InstalaPeloClickOnceEDesinstalaOUltimoMsi()
         {
+            Array.ForEach(Directory.GetFiles(Path.GetTempPath(), "GerenteRural*.msi"), File.Delete);
             foreach (var versao in new[] { "1.2", "1.10" })
                 File.WriteAllText(Path.Combine(Path.GetTempPath(), "GerenteRural-" + versao + ".msi"), "");
 
