@@ -34,13 +34,12 @@ namespace GerenteRural
                 // alphabetically, not the latest written; a numeric suffix like 10 sorts before 9.
                 var files = Directory.GetFiles(Path.GetTempPath(), x_base + "*.msi").OrderBy(f => f).ToList();
 
-                // When no installer matches, arq stays null and msiexec is still started with
-                // empty quotes.
+                // When no installer matches, arq stays null and msiexec is not started.
                 var arq = files.Any() ? files.Last() : null;
 
                 // Runs elevated through the runas verb, so a declined UAC prompt throws and lands
                 // in the catch below.
-                Process.Start(new ProcessStartInfo
+                if (arq != null) Process.Start(new ProcessStartInfo
                 {
                     Arguments = "/x \"" + arq + "\" /quiet",
                     CreateNoWindow = true,

@@ -246,7 +246,7 @@ namespace GerenteRuralOffLine.ViewModels
             var ipAddress = Dns.GetHostEntry(Dns.GetHostName()).AddressList
                                .FirstOrDefault(c => c.AddressFamily.ToString() == "InterNetwork");
 
-            return ipAddress.ToString();
+            return ipAddress?.ToString();
         }
 
         private string obtemNomeDoComputador()

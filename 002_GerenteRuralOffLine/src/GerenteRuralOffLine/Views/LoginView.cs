@@ -49,8 +49,8 @@ namespace GerenteRuralOffLine.Views
 
         private void lbAlterarParametros_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            var form = new FEditaParametrosDeConexao();
-            form.ShowDialog();
+            using (var form = new FEditaParametrosDeConexao())
+                form.ShowDialog();
         }
 
         protected override void Dispose(bool disposing)
