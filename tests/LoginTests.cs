@@ -23,7 +23,7 @@ namespace GerenteRural.Tests
             new UsuarioLocalRepository().Salva(new UsuarioLocalDTO { Nome = "JOAO", Senha = CryptografyProvider.asMD5("joao123") });
 
         [Fact]
-        public void O1_O5_AbreComONomeDoRegistroESairEncerra()
+        public void AbreComONomeDoRegistroESairEncerra()
         {
             Apoio.Conecta(Apoio.Desligado);
             Apoio.Registro.SetValue(Apoio.Chave, "USER_NAME", "MARIA", true);
@@ -42,7 +42,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O2_NomeESenhaObrigatorios()
+        public void NomeESenhaObrigatorios()
         {
             var view = Apoio.Entra("", "");
 
@@ -52,7 +52,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O3_O5_PrimeiroLoginOnlineBaixaABalancaEscolhida()
+        public void PrimeiroLoginOnlineBaixaABalancaEscolhida()
         {
             Apoio.Conecta(Apoio.Servidor);
 
@@ -70,7 +70,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O3_SessaoEmOutroComputador_RecusadaOuEncerrada()
+        public void SessaoEmOutroComputador_RecusadaOuEncerrada()
         {
             Apoio.Conecta(Apoio.Servidor);
             SalvaUsuarioLocal();
@@ -90,7 +90,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O3_SenhaErrada_SemBalanca_SemPermissao_NaoEntram()
+        public void SenhaErrada_SemBalanca_SemPermissao_NaoEntram()
         {
             Apoio.Conecta(Apoio.Servidor);
 
@@ -103,7 +103,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O4_LoginOfflineConfereOUsuarioLocal()
+        public void LoginOfflineConfereOUsuarioLocal()
         {
             Apoio.Conecta(Apoio.Desligado);
             Assert.StartsWith("Sem informações para autenticação offline", Apoio.Entra("JOAO", "joao123").Mensagens.Single());
@@ -115,7 +115,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O6_ParametrosDeConexaoMudamOServidorDoLogin()
+        public void ParametrosDeConexaoMudamOServidorDoLogin()
         {
             Apoio.Conecta(Apoio.Desligado);
             SalvaUsuarioLocal();
@@ -132,7 +132,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O7_EnvioAgendadoMandaSoAsPesagensQueOServidorNaoTem()
+        public void EnvioAgendadoMandaSoAsPesagensQueOServidorNaoTem()
         {
             Apoio.Conecta(Apoio.Servidor);
             SalvaUsuarioLocal();
@@ -155,7 +155,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void O8_ErroDoEnvioVaiParaOLog()
+        public void ErroDoEnvioVaiParaOLog()
         {
             Apoio.Conecta(Apoio.Desligado);
 

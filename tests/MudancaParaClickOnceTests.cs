@@ -19,7 +19,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void M1_Ok_InstalaPeloClickOnceEDesinstalaOUltimoMsi()
+        public void OkInstalaPeloClickOnceEDesinstalaOUltimoMsi()
         {
             Array.ForEach(Directory.GetFiles(Path.GetTempPath(), "GerenteRural*.msi"), File.Delete);
             foreach (var versao in new[] { "1.2", "1.10" })
@@ -35,7 +35,7 @@ namespace GerenteRural.Tests
         }
 
         [Fact]
-        public void M1_Cancelar_NaoIniciaNada()
+        public void CancelarNaoIniciaNada()
         {
             Apoio.Responde("MessageBox", f => f.DialogResult = DialogResult.Cancel);
             Apoio.RodaMain(programa);
