@@ -22,17 +22,17 @@ namespace GerenteRural
                 if (MessageBox.Show("O " + Context.NomeDoAplicativo + " precisa baixar e instalar um complemento que irá permitir atualizações com maior frequencia e agilidade no futuro!", Context.NomeDoAplicativo, MessageBoxButtons.OKCancel) != DialogResult.OK)
                     return;
 
-                string ep = Context.NomeDoAplicativo == "Gerente Rural" ? "https://updates.example/gerenterural/downloads/cliente/clickonce/GerenteRural.application" : "https://updates.example/gerenteglobal/downloads/cliente/clickonce/GerenteRural.application";
+                string url = Context.NomeDoAplicativo == "Gerente Rural" ? "https://updates.example/gerenterural/downloads/cliente/clickonce/GerenteRural.application" : "https://updates.example/gerenteglobal/downloads/cliente/clickonce/GerenteRural.application";
 
                 // Starts the ClickOnce install and does not wait for it, so the uninstall below
                 // runs alongside it.
-                Process.Start("rundll32.exe", "dfshim.dll,ShOpenVerbApplication " + ep);
+                Process.Start("rundll32.exe", "dfshim.dll,ShOpenVerbApplication " + url);
 
-                var x_base = Context.NomeDoInstalador.Replace(".msi", "");
+                var nomeBase = Context.NomeDoInstalador.Replace(".msi", "");
 
                 // Names sort as ordinal strings, so the "newest" file is the last one
                 // alphabetically, not the latest written; a numeric suffix like 10 sorts before 9.
-                var files = Directory.GetFiles(Path.GetTempPath(), x_base + "*.msi").OrderBy(f => f).ToList();
+                var files = Directory.GetFiles(Path.GetTempPath(), nomeBase + "*.msi").OrderBy(f => f).ToList();
 
                 // When no installer matches, arq stays null and msiexec is not started.
                 var arq = files.Any() ? files.Last() : null;
