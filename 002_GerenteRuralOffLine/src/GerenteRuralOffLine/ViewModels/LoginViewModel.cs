@@ -32,7 +32,7 @@ namespace GerenteRuralOffLine.ViewModels
 
         public string NomeDoAplicativo => Context.NomeDoAplicativo + " - Login";
 
-        public RegistryKey Key => registryService.GetKey(Registry.CurrentUser, "DraleLia/Gerente Rural");
+        public RegistryKey Key => registryService.GetKey(Registry.CurrentUser, Context.ChaveDoRegistro);
 
         private string nome;
 
@@ -284,7 +284,7 @@ namespace GerenteRuralOffLine.ViewModels
             var motoristas = Services.Estoques2.ListaMotoristas(Login.SessionId).ToList();
             var empresas = RestClient.Get<List<EmpresaDTO>>("ContabilidadeGerencialAPI/Empresas");
             var lavouras = RestClient.Get<List<LavouraProxy>>("PlanejamentoAgricolaAPI/Lavouras/LavourasParaPesagem", idBalanca);
-            var lookupPesagens = RestClient.Get<List<PesagemDTO>>("EstoquesAPI/Pesagens/PesagensParaUsoOffline", 
+            var pesagens = RestClient.Get<List<PesagemDTO>>("EstoquesAPI/Pesagens/PesagensParaUsoOffline", 
                                                                        new object[] { idBalanca, DateTime.Today.AddDays(-10), DateTime.Today });
 
             var balancaRepository = new BalancaRepository();
@@ -294,13 +294,13 @@ namespace GerenteRuralOffLine.ViewModels
             motoristasDeBalanca(motoristas);
             empresasDeBalanca(empresas);
             lavourasParaPesagem(lavouras);
-            pesagensParaUsoOffline(lookupPesagens);
+            pesagensParaUsoOffline(pesagens);
         }
 
-        private void pesagensParaUsoOffline(List<PesagemDTO> lookupPesagens)
+        private void pesagensParaUsoOffline(List<PesagemDTO> pesagens)
         {
             var pesagemRepository = new PesagemRepository();
-            pesagemRepository.Substitui(lookupPesagens);
+            pesagemRepository.Substitui(pesagens);
         }
 
         private void lavourasParaPesagem(List<LavouraProxy> lavouras)
