@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Domain.selectable;
@@ -244,7 +244,7 @@ namespace GerenteRuralOffLine.ViewModels
         private string obtemEnderecoIp()
         {
             var ipAddress = Dns.GetHostEntry(Dns.GetHostName()).AddressList
-                               .FirstOrDefault(c => c.AddressFamily.ToString() == "InterNetwork");
+                               .FirstOrDefault(c => c.AddressFamily == AddressFamily.InterNetwork);
 
             return ipAddress?.ToString();
         }
